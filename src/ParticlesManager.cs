@@ -375,6 +375,11 @@ public class ParticlesManager : MonoBehaviour
    		addEventListeners();
    	}
 
+	private void OnDestroy()
+	{
+		removeEventListeners();
+	}
+
    	private void addEventListeners()
    	{
 		EventManager.DestroyTurbo 				+= takeTurboHandler;
@@ -520,7 +525,7 @@ public class ParticlesManager : MonoBehaviour
 
 	private void convertReductiveHandler(object sender, ConvertReductiveEventArgs e)
 	{
-		StartCoroutine(enablePoolParticle(convertReductiveInstances, e.MyTransform.position, e.MyTransform, hitPlayerDuration));
+		StartCoroutine(enablePoolParticle(convertReductiveInstances, e.MyTransform.position, e.MyTransform, convertReductiveDuration));
 	}
 
 	private void enableEvilReductiveHandler(object sender, EventArgs e)

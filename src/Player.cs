@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Player : MonoBehaviour
+{
+	public Vector3 GetCenterPos()
+	{
+		return transform.position;
+	}
+}
