@@ -98,10 +98,14 @@ namespace UnityEngine
 				{
 					Vector3 d = colliders[i].transform.position - colliders[j].transform.position;
 					float reach = colliders[i].radius + colliders[j].radius;
-					if (d.x * d.x + d.y * d.y + d.z * d.z <= reach * reach && now.Add((colliders[i], colliders[j])) && !overlaps.Contains((colliders[i], colliders[j])))
+					if (d.x * d.x + d.y * d.y + d.z * d.z <= reach * reach)
 					{
-						enter(colliders[i], colliders[j]);
-						enter(colliders[j], colliders[i]);
+						now.Add((colliders[i], colliders[j]));
+						if (!overlaps.Contains((colliders[i], colliders[j])))
+						{
+							enter(colliders[i], colliders[j]);
+							enter(colliders[j], colliders[i]);
+						}
 					}
 				}
 			}

@@ -126,7 +126,7 @@ namespace UnityEngine
 					field.SetValue(copy, field.GetValue(component));
 				}
 			}
-			foreach (Transform child in transform.children.ToArray())
+			foreach (Transform child in transform.children)
 			{
 				child.gameObject.cloneTree(clone.transform);
 			}
