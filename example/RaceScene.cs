@@ -6,7 +6,6 @@ using UnityEngine;
 // an opponent, blank placeholder prefabs under an inactive holder, and the ParticlesManager with every field set.
 public class RaceScene
 {
-	public CoreConfig config;
 	public GameObject cameraObject;
 	public GameObject player;
 	public GameObject opponent;
@@ -15,7 +14,7 @@ public class RaceScene
 
 	public RaceScene(CoreConfig.PlayersCategories playersCategory, CoreConfig.GameShots gameShots)
 	{
-		config = new GameObject("CoreConfig").AddComponent<CoreConfig>();
+		CoreConfig config = new GameObject("CoreConfig").AddComponent<CoreConfig>();
 		config.playersCategory = playersCategory;
 		config.gameShots = gameShots;
 
