@@ -68,11 +68,3 @@ namespace UnityEngine
 		}
 	}
 }
-
-namespace UnityEngine.EventSystems
-{
-	// an empty placeholder, only so that the namespace that Shot.cs imports exists
-	public class EventSystem
-	{
-	}
-}
